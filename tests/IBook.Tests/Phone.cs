@@ -1,0 +1,29 @@
+using System.IO.IsolatedStorage;
+using WindowsPhone;
+using Xunit;
+
+// The app's state is static, as on the phone: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IBook.Tests
+{
+    /// <summary>Starts the app as the example does.</summary>
+    static class Phone
+    {
+        /// <summary>A new install: nothing saved yet.</summary>
+        public static PhoneHost LaunchNew()
+        {
+            IsolatedStorageFile.GetUserStoreForApplication().Remove();
+            IsolatedStorageFile.GetUserStoreForApplication().CreateDirectory("library");
+            return Launch();
+        }
+
+        /// <summary>A new process: the manager's lists start empty.</summary>
+        public static PhoneHost Launch()
+        {
+            App.bookManage.listBook.Clear();
+            App.bookManage.listBookMark.Clear();
+            return new PhoneHost(new App(), "/MainPage.xaml");
+        }
+    }
+}
