@@ -414,7 +414,7 @@ namespace IBook
                 {
                     str += curString.Substring(start_index, stringID - start_index + 1);
                     ++section_index;
-                    str_save += temp;
+                    str_save = null;
                     start_index = 0;
                     stringID = 0;
                     this.sectionID++;
