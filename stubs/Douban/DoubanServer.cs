@@ -33,19 +33,25 @@ namespace Douban
             string tag = request.Query["tag"];
             int start = int.TryParse(request.Query["start-index"], out int s) ? s : 1;
             int max = int.TryParse(request.Query["max-results"], out int m) ? m : 10;
-            string subject = "http://" + request.Host + "/book/subject/";
             return new XElement(Atom + "feed",
                 new XElement(Atom + "title", "books tagged " + tag),
                 catalogue.Elements("book")
                     .Where(b => ((string)b.Attribute("tags")).Split(',').Contains(tag))
                     .Skip(Math.Max(start, 1) - 1).Take(max)
-                    .Select(b => new XElement(Atom + "entry",
-                        new XElement(Atom + "id", subject + b.Attribute("id").Value),
-                        new XElement(Atom + "title", b.Attribute("title").Value),
-                        new XElement(Atom + "author", new XElement(Atom + "name", b.Attribute("author").Value)),
-                        Link("self", subject + b.Attribute("id").Value),
-                        Link("alternate", "http://" + request.Host + "/subject/" + b.Attribute("id").Value + "/"),
-                        Link("image", "http://" + request.Host + "/pic/" + b.Attribute("id").Value + ".jpg"))));
+                    .Select(b => Entry(b, "http://" + request.Host + "/")));
+        }
+
+        // Links self, alternate and image, in that order, on the host that was asked.
+        private static XElement Entry(XElement book, string site)
+        {
+            string id = (string)book.Attribute("id");
+            return new XElement(Atom + "entry",
+                new XElement(Atom + "id", site + "book/subject/" + id),
+                new XElement(Atom + "title", (string)book.Attribute("title")),
+                new XElement(Atom + "author", new XElement(Atom + "name", (string)book.Attribute("author"))),
+                Link("self", site + "book/subject/" + id),
+                Link("alternate", site + "subject/" + id + "/"),
+                Link("image", site + "pic/" + id + ".jpg"));
         }
 
         private static XElement Link(string rel, string href)

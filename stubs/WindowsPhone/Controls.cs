@@ -38,11 +38,9 @@ namespace System.Windows.Controls
 
     public class ScrollViewer : ContentControl
     {
-        public double VerticalOffset { get; private set; }
-
+        // Scrolls the drawn content; nothing is drawn here.
         public void ScrollToVerticalOffset(double offset)
         {
-            VerticalOffset = offset;
         }
     }
 

@@ -65,14 +65,14 @@ namespace WindowsPhone
         public void Menu(string name, int index, string header)
         {
             FrameworkElement item = ((ItemsControl)Page.FindName(name)).Containers[index];
-            ContextMenu menu = (ContextMenu)Tree(item).Select(e => e.Attached.GetValueOrDefault("ContextMenu")).First(m => m != null);
+            ContextMenu menu = (ContextMenu)FindAttached(item, "ContextMenu");
             menu.Items.OfType<MenuItem>().First(m => m.Header == header).RaiseClick();
             Pump();
         }
 
         public void Flick(bool right)
         {
-            GestureListener listener = (GestureListener)Tree(Page).Select(e => e.Attached.GetValueOrDefault("GestureListener")).First(l => l != null);
+            GestureListener listener = (GestureListener)FindAttached(Page, "GestureListener");
             listener.RaiseFlick(new FlickGestureEventArgs { Direction = Orientation.Horizontal, HorizontalVelocity = right ? 1000 : -1000 });
             Pump();
         }
@@ -154,6 +154,12 @@ namespace WindowsPhone
         private IEnumerable<ApplicationBarMenuItem> BarItems()
         {
             return Page.ApplicationBar.Buttons.Cast<ApplicationBarMenuItem>().Concat(Page.ApplicationBar.MenuItems.Cast<ApplicationBarMenuItem>());
+        }
+
+        // The first value of that attached property set on the node or below it.
+        private static object FindAttached(object node, string property)
+        {
+            return Tree(node).Select(e => e.Attached.GetValueOrDefault(property)).First(v => v != null);
         }
 
         private static IEnumerable<FrameworkElement> Tree(object node)

@@ -1,26 +1,19 @@
-using WindowsPhone;
 using Xunit;
 
 namespace IBook.Tests
 {
     public class BookMarkTests
     {
-        static void Open(PhoneHost phone, int book)
-        {
-            phone.Tap("Contents", book);
-            phone.Wait();
-        }
-
         [Fact]
         public void BookmarksListOpenAndDelete()
         {
             var phone = Phone.LaunchNew();
-            Open(phone, 0);
+            Phone.Open(phone, 0);
             phone.Click("bookmark");
             phone.Click("next");
             phone.Click("bookmark");
             phone.Back();
-            Open(phone, 1);
+            Phone.Open(phone, 1);
             phone.Click("bookmark");
             phone.Back();
 
@@ -44,7 +37,7 @@ namespace IBook.Tests
         public void ClosingSavesTheLibraryAndTheNextLaunchReadsItBack()
         {
             var phone = Phone.LaunchNew();
-            Open(phone, 1);
+            Phone.Open(phone, 1);
             phone.Click("bookmark");
             phone.Back();
             phone.Back();

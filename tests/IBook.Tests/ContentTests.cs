@@ -47,8 +47,7 @@ namespace IBook.Tests
         public void NextPreviousAndFlickTurnPagesAndStopAtBothEnds()
         {
             var phone = Phone.LaunchNew();
-            phone.Tap("Contents", 0);
-            phone.Wait();
+            Phone.Open(phone, 0);
 
             phone.Click("previous");
             AssertShows(phone, 1);

@@ -21,8 +21,7 @@ namespace IBook.Tests
             phone.Back();
             for (int book = 0; book < 2; book++)
             {
-                phone.Tap("Contents", book);
-                phone.Wait();
+                Phone.Open(phone, book);
                 phone.Back();
             }
 

@@ -25,5 +25,12 @@ namespace IBook.Tests
             App.bookManage.listBookMark.Clear();
             return new PhoneHost(new App(), "/MainPage.xaml");
         }
+
+        /// <summary>Opens a book from the list and waits until it is shown.</summary>
+        public static void Open(PhoneHost phone, int book)
+        {
+            phone.Tap("Contents", book);
+            phone.Wait();
+        }
     }
 }
