@@ -57,8 +57,8 @@ namespace IBook
         // This code will not execute when the application is reactivated
         private void Application_Launching(object sender, LaunchingEventArgs e)
         {
-            // Configuration is loaded only on a fresh launch. A reactivated app keeps whatever is
-            // already in memory.
+            // A fresh launch loads the saved configuration; Activated loads it for an app that the
+            // phone ended while it was in the background.
             bookManage.ReadConfiguration();
         }
 
@@ -66,19 +66,22 @@ namespace IBook
         // This code will not execute when the application is first launched
         private void Application_Activated(object sender, ActivatedEventArgs e)
         {
+            if (!e.IsApplicationInstancePreserved)
+                bookManage.ReadConfiguration();
         }
 
         // Code to execute when the application is deactivated (sent to background)
         // This code will not execute when the application is closing
         private void Application_Deactivated(object sender, DeactivatedEventArgs e)
         {
+            // The phone may end the app in the background without Closing.
+            bookManage.WriteConfiguration();
         }
 
         // Code to execute when the application is closing (eg, user hit Back)
         // This code will not execute when the application is deactivated
         private void Application_Closing(object sender, ClosingEventArgs e)
         {
-            // Configuration is saved only when closing, because Deactivated writes nothing.
             bookManage.WriteConfiguration();
         }
 

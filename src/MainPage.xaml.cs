@@ -85,6 +85,7 @@ namespace IBook
 
                 App.bookManage.AddBook(BookName, BookAuthor, 0);
             }
+            sr.Close();
             
             // The count includes any books that were already held before this call.
             return App.bookManage.GetBookCount();

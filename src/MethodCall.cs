@@ -9,33 +9,36 @@ namespace IBook
     {
         /// <summary>
         /// Callback delivery goes through a static event that is wired once in the static
-        /// constructor.
+        /// constructor. Each call hands on its own callback.
         /// </summary>
-        private delegate void ComplateCallBack(object result);
+        private delegate void ComplateCallBack(object result, Action<object> callBack);
 
         private static event ComplateCallBack OnComplate;
 
-        private static Action<object> _callBack;
-
         static MethodCall()
         {
-            OnComplate += obj =>
+            OnComplate += (obj, callBack) =>
             {
                 // Results are marshalled to the UI thread so the callback can touch controls.
-                Deployment.Current.Dispatcher.BeginInvoke(new Action(() => _callBack.Invoke(obj)));
+                Deployment.Current.Dispatcher.BeginInvoke(new Action(() => callBack.Invoke(obj)));
             };
         }
 
         public static void Invoke(Func<object> action, Action<object> callback)
         {
-            // The callback is stored in one shared field, so a second Invoke before the first
-            // finishes sends both results to the later callback.
-            _callBack = callback;
             ThreadStart d = delegate
             {
-                // An exception from the action escapes on a worker thread and the callback is
-                // never called.
-                OnComplate(action());
+                // An exception from the action is handed to the callback as its result.
+                object result;
+                try
+                {
+                    result = action();
+                }
+                catch (Exception ex)
+                {
+                    result = ex;
+                }
+                OnComplate(result, callback);
             };
             new Thread(d).Start();
         }

@@ -31,6 +31,11 @@ namespace IBook
 
         private void wcDownloadBook_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
+                return;
+            }
             using (StreamReader sr = new StreamReader(e.Result))
             {
                 XDocument xdoc = XDocument.Load(e.Result);

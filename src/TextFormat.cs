@@ -91,6 +91,9 @@ namespace IBook
         //分页行数
         private int _LineCount = 60;
 
+        //分行数量
+        private int _pageLineCount = 60;
+
         //藏书清单
         public List<Book> listBook = new List<Book>();
 
@@ -135,10 +138,8 @@ namespace IBook
         //分行数量
         public int pageLineCount 
         {
-            // This property always returns 60 and its setter stores nothing, so it never follows
-            // LineCount.
-            get { return 60; }
-            set { value = 60; }
+            get { return _pageLineCount; }
+            set { _pageLineCount = value; }
         }
 
         //字体大小
@@ -176,6 +177,7 @@ namespace IBook
                 string Author = sr.ReadLine();
                 AddBook(BookName, Author, 0);
             }
+            sr.Close();
             return GetBookCount();
         }
 
@@ -296,12 +298,10 @@ namespace IBook
                 {
                     // Each line carries its values in a fixed order, each wrapped in double
                     // quotes, because the readers take values by position rather than by attribute
-                    // name.
+                    // name. Quotes inside a text are escaped, so that they can't end the value.
                     informationStr = "<" + "BookID=" + Comma + this.listBook[i].bookID + Comma;
-                    // A name or author holding a double quote followed by a space would cut the
-                    // value short when read back.
-                    informationStr += " Name=" + Comma + this.listBook[i].bookName + Comma;
-                    informationStr += " Author=" + Comma + this.listBook[i].bookAuthor + Comma;
+                    informationStr += " Name=" + Comma + Escape(this.listBook[i].bookName) + Comma;
+                    informationStr += " Author=" + Comma + Escape(this.listBook[i].bookAuthor) + Comma;
                     informationStr += " PageCount=" + Comma + this.listBook[i].bookPageCount + Comma ;
                     informationStr += (" />");
                     sw.WriteLine(informationStr);
@@ -313,7 +313,7 @@ namespace IBook
                 for (int i = 0; i < this.listBookMark.Count; i++)
                 {
                     informationStr = "<" + "BookID=" + Comma + this.listBookMark[i].bookID + Comma;
-                    informationStr += " FirstLine=" + Comma + this.listBookMark[i].firstSentence + Comma;
+                    informationStr += " FirstLine=" + Comma + Escape(this.listBookMark[i].firstSentence) + Comma;
                     informationStr += " PageID="+ Comma + this.listBookMark[i].pageID+ Comma ;
                     informationStr += (" />");
                     sw.WriteLine(informationStr);
@@ -394,9 +394,8 @@ namespace IBook
                 if (str.CompareTo("=\"") == 0)
                 {
                     iS = index+2;
-                    // Skipping past the value start here differs from SplitBookDetail, which keeps
-                    // scanning from the opening quote.
-                    index = iS;
+                    // Skips the opening quote; the value, maybe empty, starts at iS.
+                    index = iS - 1;
                 }
                 else if (str.CompareTo("\" ") == 0)
                 {
@@ -408,11 +407,9 @@ namespace IBook
                         // throw OverflowException.
                         iBookID = Convert.ToInt16(BookID);
                     }
-                    else if(string.IsNullOrEmpty(firstLine))
+                    else if(firstLine == null)
                     {
-                        // An empty first line is indistinguishable from one not yet read, so the
-                        // next value would fill it instead of PageID.
-                        firstLine = rsc.Substring(iS, iE - iS);
+                        firstLine = Unescape(rsc.Substring(iS, iE - iS));
                     }
                     else if (string.IsNullOrEmpty(PageID))
                     {
@@ -451,13 +448,13 @@ namespace IBook
                         BookID = rsc.Substring(iS, iE - iS);
                         iBookID = Convert.ToInt16(BookID);
                     }
-                    else if (string.IsNullOrEmpty(Name))
+                    else if (Name == null)
                     {
-                        Name = rsc.Substring(iS, iE - iS);
+                        Name = Unescape(rsc.Substring(iS, iE - iS));
                     }
-                    else if (string.IsNullOrEmpty(Author))
+                    else if (Author == null)
                     {
-                        Author = rsc.Substring(iS, iE - iS);
+                        Author = Unescape(rsc.Substring(iS, iE - iS));
                     }
                     else if (string.IsNullOrEmpty(BookPageCount))
                     {
@@ -465,13 +462,24 @@ namespace IBook
                     }
                 }
             }
-            // Values are assigned in order BookID, Name, Author, PageCount; an empty name or
-            // author shifts the later values into the wrong fields.
+            // Values are assigned in order BookID, Name, Author, PageCount.
             Book b = new Book(Name, Author, Convert.ToInt16( BookPageCount));
             // The saved ID is set here but AddBook then replaces it with the list position.
             b.bookID = iBookID;
             AddBook(b);
         }
+
+        //值中的引号写作 &quot;，& 写作 &amp;
+        private static string Escape(string value)
+        {
+            return value == null ? null : value.Replace("&", "&amp;").Replace("\"", "&quot;");
+        }
+
+        private static string Unescape(string value)
+        {
+            return value.Replace("&quot;", "\"").Replace("&amp;", "&");
+        }
+
         //按照读出来的字符串 组织成Book
         private void AssembleBookDetail(string rsc) 
         {

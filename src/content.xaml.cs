@@ -39,12 +39,11 @@ namespace IBook
 
 
         /// <summary>
-        /// Leaving while the count is still 1 or less would stop the first-time split partway
-        /// through.
+        /// Leaving while the count is still 0 would stop the first-time split partway through.
         /// </summary>
         void Content_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (App.bookManage.GetBookPageCount(App.bookManage.currentBookID) <= 1)
+            if (App.bookManage.GetBookPageCount(App.bookManage.currentBookID) < 1)
             {
                 // 取消后退键操作
                 System.Windows.MessageBox.Show("尚未完成初始化，请勿退出");
@@ -53,7 +52,7 @@ namespace IBook
         }
 
         /// <summary>
-        /// A page count of 1 or less means the book has not been split yet. The local pageIndex
+        /// A page count of 0 means the book has not been split yet. The local pageIndex
         /// hides the field that the splitter uses as its page counter.
         /// </summary>
         void MainPage_Loaded(object sender, RoutedEventArgs e)
@@ -61,7 +60,7 @@ namespace IBook
             int pageIndex = App.bookManage.currentPageID;
             string strPath = "library/" + App.bookManage.GetBookName(App.bookManage.currentBookID);
             int curPageTotalNum = App.bookManage.GetBookPageCount(App.bookManage.currentBookID);
-            if (curPageTotalNum <= 1)
+            if (curPageTotalNum < 1)
             {
                 progressBar1.Visibility = Visibility.Visible;
                 this.BookPage.Text = "首次阅读，初始化中...";
@@ -127,7 +126,7 @@ namespace IBook
 
         protected override void OnNavigatedFrom(System.Windows.Navigation.NavigationEventArgs e)
         {
-            base.OnNavigatedTo(e);
+            base.OnNavigatedFrom(e);
         }
 
         /// <summary>
@@ -218,7 +217,7 @@ namespace IBook
                 PageScroll.ScrollToVerticalOffset(0);
 
                 App.bookManage.currentPageID++;
-                if (pageIndex == totalPageNum)
+                if (App.bookManage.currentPageID == totalPageNum)
                 {
                     PageTitle.Text = "全书完";
                 }
@@ -266,12 +265,13 @@ namespace IBook
             {
                 return;
             }
-            // The first page used up the whole book, so reset the cursor and return without
-            // writing pages or updating the count.
+            // The first page used up the whole book, so reset the cursor, count one page and
+            // return without writing more.
             if (!string.IsNullOrEmpty(strArray[0]) && sectionID >= strArray.Count())
             {
                 this.sectionID = 0;
                 this.stringID = 0;
+                App.bookManage.SetBookPageCount(App.bookManage.currentBookID, 1);
                 return;
             }
 

@@ -187,8 +187,10 @@ namespace Microsoft.Phone.Shell
     {
     }
 
+    /// <summary>The stand-in only reactivates an app that the phone ended after Deactivated.</summary>
     public class ActivatedEventArgs : EventArgs
     {
+        public bool IsApplicationInstancePreserved { get; }
     }
 
     public class DeactivatedEventArgs : EventArgs
@@ -222,6 +224,16 @@ namespace Microsoft.Phone.Shell
         internal void RaiseClosing()
         {
             Closing?.Invoke(this, new ClosingEventArgs());
+        }
+
+        internal void RaiseActivated()
+        {
+            Activated?.Invoke(this, new ActivatedEventArgs());
+        }
+
+        internal void RaiseDeactivated()
+        {
+            Deactivated?.Invoke(this, new DeactivatedEventArgs());
         }
     }
 

@@ -22,14 +22,18 @@ namespace WindowsPhone
         private readonly PhoneApplicationService service;
         private readonly PhoneApplicationFrame frame = PhoneApplicationFrame.Current;
 
-        /// <summary>Raises Launching and opens the start page, on this thread as the UI thread.</summary>
-        public PhoneHost(Application app, string startPage)
+        /// <summary>Raises Launching, or Activated for an app that the phone ended after Deactivated, and
+        /// opens the start page, on this thread as the UI thread.</summary>
+        public PhoneHost(Application app, string startPage, bool reactivated = false)
         {
             dispatcher.Reset(Thread.CurrentThread);
             SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext());
             MessageBox.Shown.Clear();
             service = app.ApplicationLifetimeObjects.OfType<PhoneApplicationService>().Single();
-            service.RaiseLaunching();
+            if (reactivated)
+                service.RaiseActivated();
+            else
+                service.RaiseLaunching();
             frame.Navigate(new Uri(startPage, UriKind.Relative));
             Pump();
         }
@@ -91,6 +95,13 @@ namespace WindowsPhone
         public void Wait()
         {
             dispatcher.RunNext(true, TimeSpan.FromSeconds(30));
+            Pump();
+        }
+
+        /// <summary>The user switches to another app: Deactivated.</summary>
+        public void Deactivate()
+        {
+            service.RaiseDeactivated();
             Pump();
         }
 

@@ -52,5 +52,35 @@ namespace IBook.Tests
             Assert.Contains("远方的信\n第1页\n第一封", phone.Screen());
             Assert.DoesNotContain("(busy)", phone.Screen());
         }
+
+        [Fact]
+        public void SwitchingAwaySavesTheLibraryAndAReactivationAfterTheAppWasEndedReadsItBack()
+        {
+            var phone = Phone.LaunchNew();
+            Phone.Open(phone, 1);
+            phone.Click("bookmark");
+            phone.Deactivate();
+
+            phone = Phone.Launch(reactivated: true);
+            phone.Close();
+            phone = Phone.Launch();
+            phone.Click("bookmarks");
+            Assert.Contains("BookMarkList[0]: 远方的信 1/2\n  第一封亲爱的阿禾：你...\n", phone.Screen());
+        }
+
+        [Fact]
+        public void SavedValuesHoldingAQuoteAndASpaceReadBackUnchanged()
+        {
+            Phone.LaunchNew();
+            var saved = new BookManange("library");
+            saved.AddBook("他说\" 好", "\" 林晓", 3);
+            saved.AddBookMark(0, 2, "\"走吧\" 她说");
+            saved.WriteConfiguration();
+
+            var read = new BookManange("library");
+            read.ReadConfiguration();
+            Assert.Equal(("他说\" 好", "\" 林晓", 3), (read.GetBookName(0), read.GetBookAuthor(0), read.GetBookPageCount(0)));
+            Assert.Equal((0, 2, "\"走吧\" 她说"), (read.GetBookID(0), read.GetPageID(0), read.GetBookMarkContent(0)));
+        }
     }
 }

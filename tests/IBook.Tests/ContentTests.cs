@@ -14,9 +14,9 @@ namespace IBook.Tests
                 return reader.ReadToEnd();
         }
 
-        static void AssertShows(PhoneHost phone, int n)
+        static void AssertShows(PhoneHost phone, int n, string title = null)
         {
-            Assert.Contains("\n第" + n + "页\n" + Page(n).Replace("\n", "\n  "), phone.Screen());
+            Assert.Contains("\n" + (title ?? "第" + n + "页") + "\n" + Page(n).Replace("\n", "\n  "), phone.Screen());
         }
 
         [Fact]
@@ -53,14 +53,40 @@ namespace IBook.Tests
             AssertShows(phone, 1);
             phone.Click("next");
             AssertShows(phone, 2);
+            // Turning onto the last page shows the end of the book.
             phone.Flick(true);
-            AssertShows(phone, 3);
+            AssertShows(phone, 3, "全书完");
             phone.Click("next");
-            AssertShows(phone, 3);
+            AssertShows(phone, 3, "全书完");
             phone.Flick(false);
             AssertShows(phone, 2);
             phone.Back();
             Assert.StartsWith("== MainPage ==", phone.Screen());
+        }
+
+        [Fact]
+        public void ABookThatFitsOnItsFirstPageIsCutOnceAndCanBeLeft()
+        {
+            var phone = Phone.LaunchNew();
+            // The book list itself is a short text of four lines.
+            App.bookManage.listBook[0].bookName = "Detail";
+            Phone.Open(phone, 0);
+            Assert.Equal(1, App.bookManage.GetBookPageCount(0));
+            phone.Back();
+            Assert.StartsWith("== MainPage ==", phone.Screen());
+        }
+
+        [Fact]
+        public void EachBackgroundCallGetsItsOwnResultEvenWhenItsWorkThrows()
+        {
+            var phone = Phone.LaunchNew();
+            object first = null, second = null;
+            MethodCall.Invoke(() => 1, result => first = result);
+            MethodCall.Invoke(() => { throw new IOException(); }, result => second = result);
+            phone.Wait();
+            phone.Wait();
+            Assert.Equal(1, first);
+            Assert.IsType<IOException>(second);
         }
     }
 }

@@ -18,12 +18,12 @@ namespace IBook.Tests
             return Launch();
         }
 
-        /// <summary>A new process: the manager's lists start empty.</summary>
-        public static PhoneHost Launch()
+        /// <summary>A new process: the manager's lists start empty. Reactivated: the phone ended the app after Deactivated.</summary>
+        public static PhoneHost Launch(bool reactivated = false)
         {
             App.bookManage.listBook.Clear();
             App.bookManage.listBookMark.Clear();
-            return new PhoneHost(new App(), "/MainPage.xaml");
+            return new PhoneHost(new App(), "/MainPage.xaml", reactivated);
         }
 
         /// <summary>Opens a book from the list and waits until it is shown.</summary>

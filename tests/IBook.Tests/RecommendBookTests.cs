@@ -20,5 +20,19 @@ namespace IBook.Tests
             Assert.DoesNotContain("RecommendBookList[10]", screen);
             Assert.DoesNotContain("城市地图", screen);
         }
+
+        [Fact]
+        public void AFailedDownloadIsShownAndListsNothing()
+        {
+            // Nothing listens on this port.
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+            var phone = Phone.LaunchNew();
+            phone.Click("recommend");
+            phone.Wait();
+
+            string screen = phone.Screen();
+            Assert.Contains("message: ", screen);
+            Assert.DoesNotContain("RecommendBookList[0]", screen);
+        }
     }
 }
