@@ -32,10 +32,10 @@ namespace IBook
         {
             InitializeComponent();
             BookMarkList.ItemsSource = MyBookMark;
-            this.Loaded += new RoutedEventHandler(MainPage_Loaded);
+            this.Loaded += new RoutedEventHandler(BookMark_Loaded);
 
         }
-        private void MainPage_Loaded(Object sender, RoutedEventArgs e)
+        private void BookMark_Loaded(Object sender, RoutedEventArgs e)
         {
             
             int ListSize = App.bookManage.GetBookMarkCount();

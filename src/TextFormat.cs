@@ -289,7 +289,7 @@ namespace IBook
             {
                 StreamWriter sw = new StreamWriter(fs);
                 String informationStr;
-                char Comma = '"';
+                char Quote = '"';
                 informationStr = "<BookManage>";
                 sw.WriteLine(informationStr);
                 informationStr = "<BookList>";
@@ -299,10 +299,10 @@ namespace IBook
                     // Each line carries its values in a fixed order, each wrapped in double
                     // quotes, because the readers take values by position rather than by attribute
                     // name. Quotes inside a text are escaped, so that they can't end the value.
-                    informationStr = "<" + "BookID=" + Comma + this.listBook[i].bookID + Comma;
-                    informationStr += " Name=" + Comma + Escape(this.listBook[i].bookName) + Comma;
-                    informationStr += " Author=" + Comma + Escape(this.listBook[i].bookAuthor) + Comma;
-                    informationStr += " PageCount=" + Comma + this.listBook[i].bookPageCount + Comma ;
+                    informationStr = "<" + "BookID=" + Quote + this.listBook[i].bookID + Quote;
+                    informationStr += " Name=" + Quote + Escape(this.listBook[i].bookName) + Quote;
+                    informationStr += " Author=" + Quote + Escape(this.listBook[i].bookAuthor) + Quote;
+                    informationStr += " PageCount=" + Quote + this.listBook[i].bookPageCount + Quote ;
                     informationStr += (" />");
                     sw.WriteLine(informationStr);
                 }
@@ -312,9 +312,9 @@ namespace IBook
                 sw.WriteLine(informationStr);
                 for (int i = 0; i < this.listBookMark.Count; i++)
                 {
-                    informationStr = "<" + "BookID=" + Comma + this.listBookMark[i].bookID + Comma;
-                    informationStr += " FirstLine=" + Comma + Escape(this.listBookMark[i].firstSentence) + Comma;
-                    informationStr += " PageID="+ Comma + this.listBookMark[i].pageID+ Comma ;
+                    informationStr = "<" + "BookID=" + Quote + this.listBookMark[i].bookID + Quote;
+                    informationStr += " FirstLine=" + Quote + Escape(this.listBookMark[i].firstSentence) + Quote;
+                    informationStr += " PageID="+ Quote + this.listBookMark[i].pageID+ Quote ;
                     informationStr += (" />");
                     sw.WriteLine(informationStr);
                 }

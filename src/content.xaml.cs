@@ -26,7 +26,7 @@ namespace IBook
         public Content()
         {
             InitializeComponent();
-            this.Loaded += new RoutedEventHandler(MainPage_Loaded);
+            this.Loaded += new RoutedEventHandler(Content_Loaded);
         }
 
 
@@ -55,7 +55,7 @@ namespace IBook
         /// A page count of 0 means the book has not been split yet. The local pageIndex
         /// hides the field that the splitter uses as its page counter.
         /// </summary>
-        void MainPage_Loaded(object sender, RoutedEventArgs e)
+        void Content_Loaded(object sender, RoutedEventArgs e)
         {
             int pageIndex = App.bookManage.currentPageID;
             string strPath = "library/" + App.bookManage.GetBookName(App.bookManage.currentBookID);
@@ -276,9 +276,9 @@ namespace IBook
             }
 
             string strBookName = App.bookManage.GetBookName(App.bookManage.currentBookID);
-            int Line_Index = App.bookManage.LineCount;
+            int linesPerPage = App.bookManage.LineCount;
             string temp = null;
-            int LINE_COUNT = 0;
+            int lineCount = 0;
             string str = null;
 
             var curString = strArray[sectionID];
@@ -292,8 +292,8 @@ namespace IBook
                 {
                     str += curString.Substring(start_index, stringID - start_index + 1);
 
-                    ++LINE_COUNT;
-                    if (LINE_COUNT >= Line_Index)//保存页面
+                    ++lineCount;
+                    if (lineCount >= linesPerPage)//保存页面
                     {
                         pageIndex++;
                         using (FileStream stream = IsolatedStorageFile.GetUserStoreForApplication().OpenFile("library/" + strBookName + "/" + strBookName + "_" + pageIndex.ToString() + ".txt", FileMode.Create))
@@ -303,7 +303,7 @@ namespace IBook
                             writer.Close();
                             str = null;
                         }
-                        LINE_COUNT = 0;
+                        lineCount = 0;
                     }
                     temp = null;
                     stringID = 0;
@@ -343,8 +343,8 @@ namespace IBook
                     {
                         // The character at stringID is left out here and begins the next line.
                         str += curString.Substring(start_index, stringID - start_index);
-                        ++LINE_COUNT;
-                        if (LINE_COUNT >= Line_Index)//保存页面
+                        ++lineCount;
+                        if (lineCount >= linesPerPage)//保存页面
                         {
                             pageIndex++;
                             using (FileStream stream = IsolatedStorageFile.GetUserStoreForApplication().OpenFile("library/" + strBookName + "/" + strBookName + "_" + pageIndex.ToString() + ".txt", FileMode.Create))
@@ -354,7 +354,7 @@ namespace IBook
                                 writer.Close();
                                 str = null;
                             }
-                            LINE_COUNT = 0;
+                            lineCount = 0;
                         }
                         temp = null;
                         start_index = stringID;
@@ -398,14 +398,14 @@ namespace IBook
 
 
             int start_index = 0;//开始截取位置
-            int section_index = 0;//每页行数
+            int lineCount = 0;//每页行数
             var curString = strArray[this.sectionID];
             string temp = null;
             string str = null;
             string str_save = null;//每行内容
 
             //生成第一页
-            while (section_index < pageLineCount)
+            while (lineCount < pageLineCount)
             {
                 var tempChar = curString[stringID];
                 temp = tempChar.ToString();
@@ -413,7 +413,7 @@ namespace IBook
                 if (stringID >= curString.Length - 1)//段落结束
                 {
                     str += curString.Substring(start_index, stringID - start_index + 1);
-                    ++section_index;
+                    ++lineCount;
                     str_save = null;
                     start_index = 0;
                     stringID = 0;
@@ -438,7 +438,7 @@ namespace IBook
                     else
                     {
                         str += curString.Substring(start_index, stringID - start_index);
-                        ++section_index;
+                        ++lineCount;
                         str_save = null;
                         start_index = stringID;
                     }
