@@ -34,7 +34,6 @@ namespace IBook
 
         private void SetPageNum()
         {
-            int curBookID = listPicker1.SelectedIndex;
             int curBookTotalNum = App.bookManage.GetBookPageCount(listPicker1.SelectedIndex);
             this.Ye.Text = "/" + curBookTotalNum.ToString() + "页";
         }

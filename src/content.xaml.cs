@@ -58,7 +58,6 @@ namespace IBook
         void Content_Loaded(object sender, RoutedEventArgs e)
         {
             int pageIndex = App.bookManage.currentPageID;
-            string strPath = "library/" + App.bookManage.GetBookName(App.bookManage.currentBookID);
             int curPageTotalNum = App.bookManage.GetBookPageCount(App.bookManage.currentBookID);
             if (curPageTotalNum < 1)
             {
@@ -331,10 +330,10 @@ namespace IBook
                 }
                 else
                 {
-                    // A character is added while temp.Length * 20 <= 432. 21 characters give 420
-                    // and take one more, while 22 give 440 and end the line, so a wrapped line
-                    // holds 22 characters.
-                    if (temp == null || temp.Length * 20 <= 432) //未到换行末尾
+                    // A character is added while temp.Length * FontWidth (20) <= 432. 21 characters
+                    // give 420 and take one more, while 22 give 440 and end the line, so a wrapped
+                    // line holds 22 characters.
+                    if (temp == null || temp.Length * App.bookManage.FontWidth <= 432) //未到换行末尾
                     {
                         temp += curString[stringID].ToString();
                         stringID++;
@@ -431,7 +430,7 @@ namespace IBook
                     // str_save already holds the character at stringID. A break at length 22 (22 *
                     // 20 = 440 > 432) excludes that character, so lines on this page hold 21
                     // characters.
-                    if (str_save.Length * 20 <= 432) //未到换行末尾
+                    if (str_save.Length * App.bookManage.FontWidth <= 432) //未到换行末尾
                     {
                         stringID++;
                     }
